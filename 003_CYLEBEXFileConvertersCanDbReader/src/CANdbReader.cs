@@ -181,7 +181,7 @@ namespace CYLEBEX.FileConverters.CanDbReader
                 {
                     // The file stores extended ids with bit 31 set, so the search key rebuilds
                     // that form; for example extended id 0x100 is looked up as 2147483904.
-                    string msgPattern = @"BA_\s+""GenMsgCycleTime""\s+BO_\s+" + (message.IdType == CanMessage.IdFormat.StandardId ? message.Id : (message.Id | 0x80000000)).ToString() + @"\s+(?<cycleValue>[0-9]+)\s*;";
+                    string msgPattern = @"BA_\s+""GenMsgCycleTime""\s+BO_\s+" + (message.IdType == CanMessage.IdFormat.Standard ? message.Id : (message.Id | 0x80000000)).ToString() + @"\s+(?<cycleValue>[0-9]+)\s*;";
                     Regex msgRegex = new Regex(msgPattern, opts);
                     Match msgMatch = msgRegex.Match(cdbDocument);
                     if (msgMatch.Success)
@@ -345,7 +345,7 @@ namespace CYLEBEX.FileConverters.CanDbReader
                 if (matches[i].Groups["msgname"].Value.Trim() != "VECTOR__INDEPENDENT_SIG_MSG")
                 {
                     CanMessage newMessage = new CanMessage();
-                    newMessage.MessageFrameType = CanMessageBase.FrameType.StandardFrame;
+                    newMessage.MessageFrameType = CanMessageBase.FrameType.Standard;
                     newMessage.Name = matches[i].Groups["msgname"].Value.Trim();
                     // Bit 31 of the file id flags an extended frame; it is cleared and recorded in
                     // IdType. For example 2147484160 becomes id 512, extended.
@@ -353,11 +353,11 @@ namespace CYLEBEX.FileConverters.CanDbReader
                     if ((id & 0x80000000) == 0x80000000)
                     {
                         id -= 0x80000000;
-                        newMessage.IdType = CanMessage.IdFormat.ExtendedId;
+                        newMessage.IdType = CanMessage.IdFormat.Extended;
                     }
                     else
                     {
-                        newMessage.IdType = CanMessage.IdFormat.StandardId;
+                        newMessage.IdType = CanMessage.IdFormat.Standard;
                     }
                     newMessage.Id = id;
                     newMessage.Dlc = ushort.Parse(matches[i].Groups["dlc"].Value, britishCulture);
@@ -435,11 +435,11 @@ namespace CYLEBEX.FileConverters.CanDbReader
                     // signal shown only for that mode value, so "m3" gives SignalMode 3.
                     if (specifier.ToLower() == "m")
                     {
-                        newSignal.ModeType = CanSignal.SignalType.Multiplexer;
+                        newSignal.ModeType = CanSignal.SignalType.Mode;
                     }
                     else if (specifier.StartsWith("m"))
                     {
-                        newSignal.ModeType = CanSignal.SignalType.MultiplexerValue;
+                        newSignal.ModeType = CanSignal.SignalType.ModeDependant;
                         // int.Parse throws when the text after "m" is not a number.
                         newSignal.SignalMode = int.Parse(specifier.Substring(1));
                     }
@@ -461,12 +461,12 @@ namespace CYLEBEX.FileConverters.CanDbReader
                 {
                     case "1":
                         {
-                            newSignal.BitFormatting = CanSignal.BitFormat.IntelFormat;
+                            newSignal.BitFormatting = CanSignal.BitFormat.Intel;
                             break;
                         }
                     case "0":
                         {
-                            newSignal.BitFormatting = CanSignal.BitFormat.MotorolaFormat;
+                            newSignal.BitFormatting = CanSignal.BitFormat.MotorolaBw;
                             // convert Intel start bit pos to Motorola start bit pos.
                             // (Formats to bit order on CAN under the respective formats)
                             // ie: [12]   [15]   [14] [13] [12]  [11] [10] [9]  [8]
@@ -479,7 +479,7 @@ namespace CYLEBEX.FileConverters.CanDbReader
                         }
                     default:
                         {
-                            newSignal.BitFormatting = CanSignal.BitFormat.IntelFormat;
+                            newSignal.BitFormatting = CanSignal.BitFormat.Intel;
                             break;
                         }
                 }
@@ -488,10 +488,10 @@ namespace CYLEBEX.FileConverters.CanDbReader
                 {
                     case "-":
                         {
-                            newSignal.ValueType = CanSignal.DataType.Signed;
+                            newSignal.ValueType = CanSignal.DataType.@int;
                             // Only signed signals are checked for a float or double value type,
                             // and the signal name is put into the pattern unescaped.
-                            Regex rx = new Regex(@"SIG_VALTYPE_ \s+" + (newMessage.IdType == CanMessage.IdFormat.StandardId ? newMessage.Id : (newMessage.Id | 0x80000000)).ToString() + @"\s+" + match.Groups["SignalName"].Captures[i].Value + @"\s*:\s*(?<dataType>[12])\s*;", opts);
+                            Regex rx = new Regex(@"SIG_VALTYPE_ \s+" + (newMessage.IdType == CanMessage.IdFormat.Standard ? newMessage.Id : (newMessage.Id | 0x80000000)).ToString() + @"\s+" + match.Groups["SignalName"].Captures[i].Value + @"\s*:\s*(?<dataType>[12])\s*;", opts);
                             MatchCollection matches = rx.Matches(cdbDocument);
                             // The type changes only when exactly one declaration matches; none or
                             // several leave the signal as Signed.
@@ -501,12 +501,12 @@ namespace CYLEBEX.FileConverters.CanDbReader
                                 {
                                     case "1":
                                         {
-                                            newSignal.ValueType = CanSignal.DataType.Float;
+                                            newSignal.ValueType = CanSignal.DataType.@float;
                                             break;
                                         }
                                     case "2":
                                         {
-                                            newSignal.ValueType = CanSignal.DataType.Double;
+                                            newSignal.ValueType = CanSignal.DataType.@double;
                                             break;
                                         }
                                     default:
@@ -519,7 +519,7 @@ namespace CYLEBEX.FileConverters.CanDbReader
                         }
                     default:
                         {
-                            newSignal.ValueType = CanSignal.DataType.Unsigned;
+                            newSignal.ValueType = CanSignal.DataType.@uint;
                             break;
                         }
                 }

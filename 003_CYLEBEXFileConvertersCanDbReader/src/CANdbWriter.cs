@@ -190,8 +190,8 @@ namespace CYLEBEX.FileConverters.CanDbReader
                     this.dbcFile.Append(string.Format("SG_ {0} : {1}|{2}@{3}{4} ",
                         signal.Value.Name.Replace(' ', '_'),
                         signal.Value.StartBit, signal.Value.BitLength,
-                        (signal.Value.BitFormatting == CanSignal.BitFormat.MostSignificant) ? 0 : 1,
-                        (signal.Value.ValueType == CanSignal.DataType.UnsignedValue) ? "+" : "-"));
+                        (signal.Value.BitFormatting == CanSignal.BitFormat.MotorolaBw) ? 0 : 1,
+                        (signal.Value.ValueType == CanSignal.DataType.@uint) ? "+" : "-"));
                     // Multiplier and offset are formatted with the current culture, so a decimal
                     // comma can appear in the output.
                     dbcFile.Append(string.Format("({0},{1}) ", signal.Value.Multiplier, signal.Value.Offset));

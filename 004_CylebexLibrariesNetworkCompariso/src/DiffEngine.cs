@@ -80,9 +80,9 @@ namespace Cylebex.Libraries.NetworkComparison
                 if (idb != null)
                 {
                     ObjectItem net = null;
-                    // The reader fills net through the ref argument; a null result throws at
+                    // The reader fills net through the out argument; a null result throws at
                     // GetType.
-                    idb.ReadData(ref net);
+                    idb.ReadData(out net);
                     if (net.GetType() == typeof(CanNetwork))
                     {
                         return (CanNetwork)net;

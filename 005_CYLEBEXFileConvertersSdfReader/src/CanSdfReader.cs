@@ -217,7 +217,7 @@ namespace CYLEBEX.FileConverters.SdfReader
                     switch (ReadXmlString(signalBaseNode, "BitFormat", "Intel").ToLower())
                     {
                         case "motorola":
-                            newSignal.BitFormatting = CanSignal.BitFormat.Motorola;
+                            newSignal.BitFormatting = CanSignal.BitFormat.MotorolaFw;
                             break;
                         case "intel":
                         default:
@@ -228,17 +228,17 @@ namespace CYLEBEX.FileConverters.SdfReader
                     switch (ReadXmlString(signalBaseNode, "DataType", "int").ToLower())
                     {
                         case "int":
-                            newSignal.ValueType = CanSignal.DataType.Int;
+                            newSignal.ValueType = CanSignal.DataType.@int;
                             break;
                         case "uint":
-                            newSignal.ValueType = CanSignal.DataType.Unsigned;
+                            newSignal.ValueType = CanSignal.DataType.@uint;
                             break;
                         case "float":
                         case "double":
-                            newSignal.ValueType = CanSignal.DataType.Float;
+                            newSignal.ValueType = CanSignal.DataType.@float;
                             break;
                         default:
-                            newSignal.ValueType = CanSignal.DataType.Int;
+                            newSignal.ValueType = CanSignal.DataType.@int;
                             break;
                     }
 
@@ -333,7 +333,7 @@ namespace CYLEBEX.FileConverters.SdfReader
                     switch (ReadXmlString(signalBaseNode, "BitFormat", "Intel").ToLower())
                     {
                         case "motorola":
-                            newSignal.BitFormatting = CanSignal.BitFormat.Motorola;
+                            newSignal.BitFormatting = CanSignal.BitFormat.MotorolaFw;
                             break;
                         case "intel":
                         default:
@@ -344,17 +344,17 @@ namespace CYLEBEX.FileConverters.SdfReader
                     switch (ReadXmlString(signalBaseNode, "DataType", "int").ToLower())
                     {
                         case "int":
-                            newSignal.ValueType = CanSignal.DataType.Int;
+                            newSignal.ValueType = CanSignal.DataType.@int;
                             break;
                         case "uint":
-                            newSignal.ValueType = CanSignal.DataType.Unsigned;
+                            newSignal.ValueType = CanSignal.DataType.@uint;
                             break;
                         case "float":
                         case "double":
-                            newSignal.ValueType = CanSignal.DataType.Float;
+                            newSignal.ValueType = CanSignal.DataType.@float;
                             break;
                         default:
-                            newSignal.ValueType = CanSignal.DataType.Int;
+                            newSignal.ValueType = CanSignal.DataType.@int;
                             break;
                     }
 
@@ -385,10 +385,10 @@ namespace CYLEBEX.FileConverters.SdfReader
                 newNode.Name = ReadXmlString(nodeNode, "CAN/Name");
                 newNode.Comment = ReadXmlString(nodeNode, "CAN/Comment");
                 newNode.Specification = ReadXmlString(nodeNode, "CAN/CANSpecification", "2.0B"); 
-                // The compare is case-sensitive, so "active" in lower case gives Inactive.
+                // The compare is case-sensitive, so "active" in lower case gives Passive.
                 newNode.State = (ReadXmlString(nodeNode, "CAN/BusState", "Active") == "Active") 
                     ? CanNode.CanNodeState.Active 
-                    : CanNode.CanNodeState.Inactive;
+                    : CanNode.CanNodeState.Passive;
 
                 // Picks the CAN part of each message whose id is listed under this node's
                 // PublishMessages.

@@ -237,10 +237,10 @@ namespace CYLEBEX.FileConverters.SdfReader
                     (xnMsgRoot.OwnerDocument.CreateTextNode(msg.Dlc.ToString()));
 
                 xnMsgRoot.AppendChild(xnMsgRoot.OwnerDocument.CreateElement("IDFormat")).AppendChild
-                    (xnMsgRoot.OwnerDocument.CreateTextNode(msg.IdType == CanMessageBase.IdFormat.StandardId ? "Standard (11 bit)" : "Extended (29 bit)"));
+                    (xnMsgRoot.OwnerDocument.CreateTextNode(msg.IdType == CanMessageBase.IdFormat.Standard ? "Standard (11 bit)" : "Extended (29 bit)"));
 
                 xnMsgRoot.AppendChild(xnMsgRoot.OwnerDocument.CreateElement("MessageType")).AppendChild
-                    (xnMsgRoot.OwnerDocument.CreateTextNode(msg.MessageFrameType == CanMessageBase.FrameType.StandardMessage ? "Standard" : "Remote"));
+                    (xnMsgRoot.OwnerDocument.CreateTextNode(msg.MessageFrameType == CanMessageBase.FrameType.Standard ? "Standard" : "Remote"));
 
                 xnMsgRoot.AppendChild(xnMsgRoot.OwnerDocument.CreateElement("CanID")).AppendChild
                     (xnMsgRoot.OwnerDocument.CreateTextNode(msg.Id.ToString()));
@@ -342,13 +342,13 @@ namespace CYLEBEX.FileConverters.SdfReader
                     // A signal type outside these three cases writes an empty SignalType element.
                     switch (sig.ModeType)
                     {
-                        case CanSignal.SignalType.ModeSignal:
+                        case CanSignal.SignalType.Mode:
                             modeString = "Mode";
                             break;
-                        case CanSignal.SignalType.MultiplexSignal:
+                        case CanSignal.SignalType.ModeDependant:
                             modeString = "Mode Dependant";
                             break;
-                        case CanSignal.SignalType.StandardSignal:
+                        case CanSignal.SignalType.Standard:
                             modeString = "Standard";
                             break;
                     }
@@ -363,13 +363,13 @@ namespace CYLEBEX.FileConverters.SdfReader
                     switch (sig.BitFormatting)
                     {
 
-                        case CanSignal.BitFormat.IntelFormat:
+                        case CanSignal.BitFormat.Intel:
                             sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("BitFormat")).AppendChild
                                 (sdfSignalRoot.OwnerDocument.CreateTextNode("Intel")); break;
-                        case CanSignal.BitFormat.MotorolaBackward:
+                        case CanSignal.BitFormat.MotorolaBw:
                             sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("BitFormat")).AppendChild
                                 (sdfSignalRoot.OwnerDocument.CreateTextNode("Motorola Backward")); break;
-                        case CanSignal.BitFormat.MotorolaForward:
+                        case CanSignal.BitFormat.MotorolaFw:
                             sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("BitFormat")).AppendChild
                                 (sdfSignalRoot.OwnerDocument.CreateTextNode("Motorola Forward")); break;
                     }
@@ -378,12 +378,12 @@ namespace CYLEBEX.FileConverters.SdfReader
                     // element.
                     switch (sig.ValueType)
                     {
-                        case CanSignal.DataType.DTInteger: sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("DataType")).AppendChild
+                        case CanSignal.DataType.@int: sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("DataType")).AppendChild
                             (sdfSignalRoot.OwnerDocument.CreateTextNode("int")); break;
-                        case CanSignal.DataType.DTUnsignedInteger: sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("DataType")).AppendChild
+                        case CanSignal.DataType.@uint: sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("DataType")).AppendChild
                             (sdfSignalRoot.OwnerDocument.CreateTextNode("uint")); break;
-                        case CanSignal.DataType.DTDouble:
-                        case CanSignal.DataType.DTFloat: sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("DataType")).AppendChild
+                        case CanSignal.DataType.@double:
+                        case CanSignal.DataType.@float: sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("DataType")).AppendChild
                             (sdfSignalRoot.OwnerDocument.CreateTextNode("float")); break;
                     }
                 }

@@ -12,7 +12,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Message
     /// Runs at comparator level 2 and names CanSignalComparatorBase as concerned type, so
     /// signal-level comparators are run from here per matched message pair, not on their own.
     /// </summary>
-    [Comparator("Message content comparison", CompatibilityIdsEnum.Generic, ComparatorLevel = 2, ConcernedTypes = new[] { typeof(CanSignalComparatorBase) })]
+    [Comparator("Message content comparison", CompatibilityIdsEnum.CAN, ComparatorLevel = 2, ConcernedTypes = new[] { typeof(CanSignalComparatorBase) })]
     public class CanMessageContentComparator : CanMessageComparatorBase
     {
         public CanMessageContentComparator(CanNetwork baseNetwork, CanNetwork revisedNetwork) : base(baseNetwork, revisedNetwork) { }
@@ -48,7 +48,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Message
                 difference.RevisedMessage = item.RevisedMessage;
                 difference.RevisedNetwork = RevisedNetwork;
                 difference.DifferenceType = DbDifference.DifferenceTypeEnum.Modified;
-                difference.MessageDifferenceType = CanMessageDifference.MessageModifiedTypeEnum.Modified;
+                difference.MessageDifferenceType = CanMessageDifference.MessageModifiedTypeEnum.SignalsChanged;
                 // Add signal level comparison results
                 difference.SignalDifferences.AddRange(item.SignalDifferences.Cast<CanSignalDifference>());
                 differences.Add(difference);

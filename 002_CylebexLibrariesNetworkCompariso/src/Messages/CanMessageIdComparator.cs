@@ -12,7 +12,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Message
     /// Messages are paired by Name here, not by SameAs, so an identifier change is still caught
     /// when the identifier no longer matches.
     /// </summary>
-    [Comparator("Message id comparison", CompatibilityIdsEnum.Generic, ComparatorLevel = 2)]
+    [Comparator("Message id comparison", CompatibilityIdsEnum.CAN, ComparatorLevel = 2)]
     public class CanMessageIdComparator : CanMessageComparatorBase
     {
         public CanMessageIdComparator(CanNetwork baseNetwork, CanNetwork revisedNetwork) : base(baseNetwork, revisedNetwork) { }

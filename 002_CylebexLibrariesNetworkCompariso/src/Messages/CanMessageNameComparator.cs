@@ -10,7 +10,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Message
     /// Flags a base message as renamed when a revised message has the same Id but a different Name;
     /// the Id is the identity that ties the two versions together.
     /// </summary>
-    [Cylebex.Libraries.NetworkComparison.Comparators.Comparator("Message name comparison", CYLEBEX.FileConverters.CompatibilityIdsEnum.Many_To_Many_Test,
+    [Cylebex.Libraries.NetworkComparison.Comparators.Comparator("Message name comparison", CYLEBEX.FileConverters.CompatibilityIdsEnum.CAN,
         ComparatorLevel = ComparisonLevels.FrameLevel)]
     public class CanMessageNameComparator : CanMessageComparatorBase
     {
@@ -62,7 +62,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Message
                 NameChanged.RevisedNetwork = this.RevisedNetwork;
                 NameChanged.DifferenceType = DbDifference.DifferenceTypeEnum.Modified;
                 NameChanged.MessageDifferenceType
-                    = CanMessageDifference.MessageModifiedTypeEnum.NameOrTypeIdModified;
+                    = CanMessageDifference.MessageModifiedTypeEnum.NameChanged;
 
                 Differences.Add(NameChanged);
             }

@@ -10,7 +10,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Message
     /// <summary>
     /// Reports revised messages whose Id and name both fail to appear in the base.
     /// </summary>
-    [Comparator("Message added comparison", CYLEBEX.FileConverters.CompatibilityIdsEnum.Can, ComparatorLevel = 2)]
+    [Comparator("Message added comparison", CYLEBEX.FileConverters.CompatibilityIdsEnum.CAN, ComparatorLevel = 2)]
     public class CanMessageNewComparator : CanMessageComparatorBase
     {
         public CanMessageNewComparator(CanNetwork baseNetwork, CanNetwork revisedNetwork) : base(baseNetwork, revisedNetwork) { }
@@ -38,7 +38,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Message
                 {
                     CanMessageDifference diff = new CanMessageDifference(this);
 
-                    diff.DifferenceType = DbDifference.DifferenceTypeEnum.New;
+                    diff.DifferenceType = DbDifference.DifferenceTypeEnum.Added;
                     diff.MessageDifferenceType = CanMessageDifference.MessageModifiedTypeEnum.Added;
                     diff.BaseNetwork = BaseNetwork;
                     diff.RevisedNetwork = RevisedNetwork;

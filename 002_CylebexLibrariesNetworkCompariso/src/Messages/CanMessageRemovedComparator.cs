@@ -12,7 +12,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Message
     /// and the Id comparator finds no changed Id for it.
     /// </summary>
     [Cylebex.Libraries.NetworkComparison.Comparators.Comparator("Message removed comparison", 
-        CYLEBEX.FileConverters.CompatibilityIdsEnum.Many_To_Many_Test,
+        CYLEBEX.FileConverters.CompatibilityIdsEnum.CAN,
         ComparatorLevel = ComparisonLevels.FrameLevel)]
     public class CanMessageRemovedComparator : CanMessageComparatorBase
     {
@@ -80,8 +80,8 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Message
                 CanMessageDifference IdChanged = new CanMessageDifference(this);
                 IdChanged.BaseMessage = Message;
                 // Only BaseMessage is set; a removed message has no revised message.
-                IdChanged.DifferenceType = DbDifference.DifferenceTypeEnum.Deleted;
-                IdChanged.MessageDifferenceType = CanMessageDifference.MessageModifiedTypeEnum.Removed;
+                IdChanged.DifferenceType = DbDifference.DifferenceTypeEnum.Removed;
+                IdChanged.MessageDifferenceType = CanMessageDifference.MessageModifiedTypeEnum.Deleted;
 
                 Differences.Add(IdChanged);
             }

@@ -14,7 +14,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Nodes
     /// Level 1 comparator that reruns the enabled message comparators on each matched node's sent
     /// and received messages.
     /// </summary>
-    [Comparator("Node content comparisons", CYLEBEX.FileConverters.CompatibilityIdsEnum.Can,
+    [Comparator("Node content comparisons", CYLEBEX.FileConverters.CompatibilityIdsEnum.CAN,
         ComparatorLevel = 1, ConcernedTypes = new Type[]{typeof(CanMessageComparatorBase)})]
     public class CanNodeContentComparator : CanNodeComparatorBase
     {
@@ -55,7 +55,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Nodes
         {
             // Local scope runs message comparators on this node's messages instead of the whole
             // network.
-            var comparatorList = ComparatorDiscovery.Instance.GetEnabledComparators<CanMessageComparatorBase>(ComparatorScope.Local, BaseNetwork, RevisedNetwork);
+            var comparatorList = ComparatorDiscovery.Instance.GetEnabledComparators<CanMessageComparatorBase>(ComparisonLevels.FrameLevel, BaseNetwork, RevisedNetwork);
             List<CanDifferenceBase> result = new List<CanDifferenceBase>();
 
             List<CanDifferenceBase> txMsgResult = new List<CanDifferenceBase>();
@@ -75,8 +75,8 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Nodes
             if (txMsgResult.Count > 0)
             {
                 var nodeDifference = new CanNodeDifference(this, baseNode, revisedNode);
-                nodeDifference.DifferenceType = DbDifference.DifferenceTypeEnum.Changed;
-                nodeDifference.NodeDifferenceType = CanNodeDifference.NodeDifferencesEnum.TransmitMessages;
+                nodeDifference.DifferenceType = DbDifference.DifferenceTypeEnum.Modified;
+                nodeDifference.NodeDifferenceType = CanNodeDifference.NodeDifferencesEnum.TxMessagesChanged;
 
                 // The cast throws if an enabled message comparator returns a difference that is
                 // not a CanMessageDifference.
@@ -89,9 +89,9 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Nodes
             if (rxMsgResult.Count > 0)
             {
                 var nodeDifference = new CanNodeDifference(this, baseNode, revisedNode);
-                nodeDifference.DifferenceType = DbDifference.DifferenceTypeEnum.Changed;
+                nodeDifference.DifferenceType = DbDifference.DifferenceTypeEnum.Modified;
 
-                nodeDifference.NodeDifferenceType = CanNodeDifference.NodeDifferencesEnum.ReceiveMessages;
+                nodeDifference.NodeDifferenceType = CanNodeDifference.NodeDifferencesEnum.RxMessagesChanged;
                 nodeDifference.MessageDifferences.AddRange(from diff in rxMsgResult
                                                            select (CanMessageDifference)diff);
 

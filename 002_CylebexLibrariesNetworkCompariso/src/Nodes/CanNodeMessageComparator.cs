@@ -8,7 +8,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Nodes
     /// <summary>
     /// Node frames comparator; it never reports anything.
     /// </summary>
-    [Comparator("Node frames comparator", CYLEBEX.FileConverters.CompatibilityIdsEnum.Can, ComparatorLevel = 2)]
+    [Comparator("Node frames comparator", CYLEBEX.FileConverters.CompatibilityIdsEnum.CAN, ComparatorLevel = 2)]
     public class CanNodeMessageComparator : CanNodeComparatorBase
     {
         public CanNodeMessageComparator(CanNetwork baseNet, CanNetwork revisedNet) : base(baseNet, revisedNet) {}

@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Cylebex.Libraries.NetworkComparison.DifferenceObjects;
 using Cylebex.Libraries.NetworkComparison.DifferenceObjects.CanDifferences;
-using Cylebex.Libraries.NetworkComparison.Extensions;
-using Cylebex.Libraries.NetworkComparison.Extensions.CanExtensions;
-using Cylebex.Libraries.NetworkComparison.Extensions.CsvExtensions;
-using Cylebex.Libraries.NetworkComparison.Properties;
 using CYLEBEX.FileConverters;
 using CYLEBEX.FileConverters.Core.CanCompatibility;
 using CYLEBEX.FileConverters.Core.CompatibilityObjects;
@@ -19,7 +15,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Nodes
     /// <summary>
     ///     Will check for a renamed node.
     /// </summary>
-    [Comparator("Node name comparison", CompatibilityIdsEnum.None, ComparatorLevel = (int) Comparator.ComparatorLevelEnum.Primary)]
+    [Comparator("Node name comparison", CompatibilityIdsEnum.CAN, ComparatorLevel = 1)]
     public class CanNodeNameComparator : Comparisons.CanComparators.CanNodeComparatorBase
     {
         /// <summary>
@@ -74,7 +70,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Nodes
                     BaseNode = renamedNode.BaseNode,
                     RevisedNode = renamedNode.RevisedNode,
                     DifferenceType = DbDifference.DifferenceTypeEnum.Modified,
-                    NodeDifferenceType = CanNodeDifference.NodeDifferencesEnum.Name
+                    NodeDifferenceType = CanNodeDifference.NodeDifferencesEnum.NameChanged
                 };
                 returnValue.Add(diff);
             }

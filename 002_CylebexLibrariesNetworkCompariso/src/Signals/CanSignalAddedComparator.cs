@@ -12,7 +12,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// Level 3 means it is discovered through the message content comparator for each matched
     /// message pair.
     /// </summary>
-    [Comparator("Signal added comparison", CompatibilityIdsEnum.Generic, ComparatorLevel = 3)]
+    [Comparator("Signal added comparison", CompatibilityIdsEnum.CAN, ComparatorLevel = 3)]
     public class CanSignalAddedComparator : CanSignalComparatorBase
     {
 

@@ -11,7 +11,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// to CanSignalAttributeComparatorBase.
     /// </summary>
     [Cylebex.Libraries.NetworkComparison.Comparators.Comparator("Signal attribute comparisons", 
-        CYLEBEX.FileConverters.CompatibilityIdsEnum.Many_To_Many_Test,
+        CYLEBEX.FileConverters.CompatibilityIdsEnum.CAN,
             ConcernedTypes = new Type[] { typeof(CanSignalAttributeComparatorBase) },
             ComparatorLevel = ComparisonLevels.SignalLevel)]
     public class CanSignalAttributeComparator : CanSignalComparatorBase

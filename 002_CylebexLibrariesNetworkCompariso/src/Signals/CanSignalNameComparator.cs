@@ -11,7 +11,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// Pairs signals through SameAs, so a renamed signal is still found when at most one other
     /// attribute differs (difference below 2).
     /// </summary>
-    [Comparator("Signal name comparison", CYLEBEX.FileConverters.CompatibilityIdsEnum.Can, ComparatorLevel = 3)]
+    [Comparator("Signal name comparison", CYLEBEX.FileConverters.CompatibilityIdsEnum.CAN, ComparatorLevel = 3)]
     public class CanSignalNameComparator : CanSignalComparatorBase
     {
         private const uint SIGNAL_SAMENESS_THRESHOLD = 2;
@@ -42,7 +42,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
                 diff.BaseSignal = signal.baseSignal;
                 diff.RevisedSignal = signal.revisedSignal;
                 diff.SignalDifferenceType = CanSignalDifference.SignalModifiedTypeEnum.NameChanged;
-                diff.DifferenceType = DbDifference.DifferenceTypeEnum.Changed;
+                diff.DifferenceType = DbDifference.DifferenceTypeEnum.Modified;
 
                 difference.Add(diff);
             }

@@ -11,7 +11,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// Reports a selected base signal as removed when no revised signal matches it under SameAs.
     /// </summary>
     [Cylebex.Libraries.NetworkComparison.Comparators.Comparator("Signal removed comparison", 
-        CYLEBEX.FileConverters.CompatibilityIdsEnum.Many_To_Many_Test,
+        CYLEBEX.FileConverters.CompatibilityIdsEnum.CAN,
             ComparatorLevel = ComparisonLevels.SignalLevel)]
     public class CanSignalRemovedComparator : CanSignalComparatorBase
     {
@@ -45,7 +45,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
                 CanSignalDifference SignalRemoved = new CanSignalDifference(this);
                 SignalRemoved.BaseSignal = RemovedSignal;
                 // Only BaseSignal is set; a removed signal has no revised counterpart.
-                SignalRemoved.DifferenceType = DbDifference.DifferenceTypeEnum.Deleted;
+                SignalRemoved.DifferenceType = DbDifference.DifferenceTypeEnum.Removed;
                 SignalRemoved.SignalDifferenceType
                     = CanSignalDifference.SignalModifiedTypeEnum.Removed;
 

@@ -100,8 +100,8 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators
         {
             var ca = (ComparatorAttribute)Attribute.GetCustomAttribute(t, typeof(ComparatorAttribute));
 
-            // Only types marked ALLCOMPATIBLE are recorded; others are dropped here.
-            if (ca.NetworkCompatibility == CompatibilityIdsEnum.ALLCOMPATIBLE)
+            // Only types marked CAN are recorded; others are dropped here.
+            if (ca.NetworkCompatibility == CompatibilityIdsEnum.CAN)
             {
                 // Candidates are grouped by their immediate base type only, so GetComparatorTypes
                 // finds direct subclasses while GetEnabledComparators matches subclasses at any
@@ -115,7 +115,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators
 
             try
             {
-                if (ca.NetworkCompatibility == CompatibilityIdsEnum.ALLCOMPATIBLE)
+                if (ca.NetworkCompatibility == CompatibilityIdsEnum.CAN)
                 {
                     detectedComparators[t.BaseType].Add(t);
                 }

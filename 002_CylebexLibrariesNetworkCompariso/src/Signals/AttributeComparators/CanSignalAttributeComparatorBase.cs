@@ -83,8 +83,8 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// <summary>
     /// Signal offset comparator.
     /// </summary>
-    [Comparator("Signal offset comparison", CompatibilityIdsEnum.None,
-        ComparatorLevel = (int) Comparator.ComparatorLevelEnum.Tertiary)]
+    [Comparator("Signal offset comparison", CompatibilityIdsEnum.CAN,
+        ComparatorLevel = ComparisonLevels.SignalAttributeLevel)]
     public class CanSignalOffsetComparator : CanSignalAttributeComparatorBase
     {
         /// <summary>
@@ -109,7 +109,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
                         BaseSignal = baseSig,
                         RevisedSignal = revisedSig,
                         DifferenceType = DbDifference.DifferenceTypeEnum.Modified,
-                        SignalDifferenceType = SignalModifiedTypeEnum.OffsetValueModified,
+                        SignalDifferenceType = SignalModifiedTypeEnum.OffsetChanged,
                     };
                     return sig;
                 }
@@ -122,8 +122,8 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// <summary>
     /// Signal units comparator
     /// </summary>
-    [Comparator("Signal units comparison", CompatibilityIdsEnum.None,
-        ComparatorLevel = (int)Comparator.ComparatorLevelEnum.Tertiary)]
+    [Comparator("Signal units comparison", CompatibilityIdsEnum.CAN,
+        ComparatorLevel = ComparisonLevels.SignalAttributeLevel)]
     public class CanSignalUnitsComparator : CanSignalAttributeComparatorBase
     {
         /// <summary>
@@ -147,7 +147,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
                         BaseSignal = baseSig,
                         RevisedSignal = revisedSig,
                         DifferenceType = DbDifference.DifferenceTypeEnum.Modified,
-                        SignalDifferenceType = SignalModifiedTypeEnum.UnitsValueModified,
+                        SignalDifferenceType = SignalModifiedTypeEnum.UnitsChanged,
                     };
                     return sig;
                 }
@@ -160,8 +160,8 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// <summary>
     /// Signal max comparator
     /// </summary>
-    [Comparator("Signal maximum value comparison", CompatibilityIdsEnum.None,
-       ComparatorLevel = (int)Comparator.ComparatorLevelEnum.Tertiary)]
+    [Comparator("Signal maximum value comparison", CompatibilityIdsEnum.CAN,
+       ComparatorLevel = ComparisonLevels.SignalAttributeLevel)]
     public class CanSignalMaxComparator : CanSignalAttributeComparatorBase
     {
         /// <summary>
@@ -185,7 +185,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
                         BaseSignal = baseSig,
                         RevisedSignal = revisedSig,
                         DifferenceType = DbDifference.DifferenceTypeEnum.Modified,
-                        SignalDifferenceType = SignalModifiedTypeEnum.MaxValueModified,
+                        SignalDifferenceType = SignalModifiedTypeEnum.MaxChanged,
                     };
                     return sig;
                 }
@@ -197,8 +197,8 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// <summary>
     /// Signal multiplier comparator
     /// </summary>
-    [Comparator("Signal multiplier comparison", CompatibilityIdsEnum.None,
-       ComparatorLevel = (int)Comparator.ComparatorLevelEnum.Tertiary)]
+    [Comparator("Signal multiplier comparison", CompatibilityIdsEnum.CAN,
+       ComparatorLevel = ComparisonLevels.SignalAttributeLevel)]
     public class CanSignalMultiplierComparator : CanSignalAttributeComparatorBase
     {
         /// <summary>
@@ -222,7 +222,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
                         BaseSignal = baseSig,
                         RevisedSignal = revisedSig,
                         DifferenceType = DbDifference.DifferenceTypeEnum.Modified,
-                        SignalDifferenceType = SignalModifiedTypeEnum.MultiplierValueModified,
+                        SignalDifferenceType = SignalModifiedTypeEnum.MultiplierChanged,
                     };
                     return sig;
                 }

@@ -10,7 +10,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// Runs at signal attribute level, discovered and invoked by CanSignalAttributeComparator for
     /// one pair of messages.
     /// </summary>
-    [Cylebex.Libraries.NetworkComparison.Comparators.Comparator("Signal bit length comparison", CYLEBEX.FileConverters.CompatibilityIdsEnum.Many_To_Many_Test,
+    [Cylebex.Libraries.NetworkComparison.Comparators.Comparator("Signal bit length comparison", CYLEBEX.FileConverters.CompatibilityIdsEnum.CAN,
         ComparatorLevel = ComparisonLevels.SignalAttributeLevel)]
     public class CanSignalBitLengthComparator : CanSignalAttributeComparatorBase
     {
@@ -37,7 +37,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
                         BitLengthModified.BaseSignal = baseSig;
                         BitLengthModified.RevisedSignal = revisedSig;
                         BitLengthModified.DifferenceType = DbDifference.DifferenceTypeEnum.Modified;
-                        BitLengthModified.SignalDifferenceType = CanSignalDifference.SignalModifiedTypeEnum.BitLengthModified;
+                        BitLengthModified.SignalDifferenceType = CanSignalDifference.SignalModifiedTypeEnum.BitLengthChanged;
 
                         return BitLengthModified;
                     }

@@ -16,8 +16,8 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// Reports signals whose comment changed between the base and revised networks. Signals are
     /// paired through the shared matching in CanSignalAttributeComparatorBase.
     /// </summary>
-    [Comparator("Signal comments comparison", CompatibilityIdsEnum.None,
-   ComparatorLevel = (int)Comparator.ComparatorLevelEnum.Tertiary)]
+    [Comparator("Signal comments comparison", CompatibilityIdsEnum.CAN,
+   ComparatorLevel = ComparisonLevels.SignalAttributeLevel)]
     public class CanSignalCommentComparator : CanSignalAttributeComparatorBase
     {
         public CanSignalCommentComparator(CanNetwork baseNet, CanNetwork revisedNet, CanMessage baseMsg,
@@ -40,7 +40,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
                         BaseSignal = baseSig,
                         RevisedSignal = revisedSig,
                         DifferenceType = DbDifference.DifferenceTypeEnum.Modified,
-                        SignalDifferenceType = SignalModifiedTypeEnum.CommentValueModified,
+                        SignalDifferenceType = SignalModifiedTypeEnum.CommentChanged,
                     };
                     return sig;
                 }

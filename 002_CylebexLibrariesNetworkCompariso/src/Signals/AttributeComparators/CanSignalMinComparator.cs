@@ -9,7 +9,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
     /// <summary>
     /// Reports a signal whose minimum value differs between base and revised.
     /// </summary>
-    [Comparator("Signal minimum value comparison", CYLEBEX.FileConverters.CompatibilityIdsEnum.Can, ComparatorLevel = 4)]
+    [Comparator("Signal minimum value comparison", CYLEBEX.FileConverters.CompatibilityIdsEnum.CAN, ComparatorLevel = 4)]
     public class CanSignalMinComparator : CanSignalAttributeComparatorBase
     {
         public CanSignalMinComparator(CanNetwork baseNet, CanNetwork revisedNet, CanMessage baseMsg, CanMessage revisedMsg)
@@ -27,8 +27,8 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
 
                     diff.BaseSignal = baseSig;
                     diff.RevisedSignal = revisedSig;
-                    diff.DifferenceType = DbDifference.DifferenceTypeEnum.Changed;
-                    diff.SignalDifferenceType = CanSignalDifference.SignalModifiedTypeEnum.MinimumValueChanged;
+                    diff.DifferenceType = DbDifference.DifferenceTypeEnum.Modified;
+                    diff.SignalDifferenceType = CanSignalDifference.SignalModifiedTypeEnum.MinChanged;
 
                     return diff;
                 }

@@ -1,0 +1,72 @@
+using System;
+using System.Linq;
+using CYLEBEX.FileConverters;
+using Cylebex.Libraries.NetworkComparison;
+using Cylebex.Libraries.NetworkComparison.Comparators;
+using Cylebex.Libraries.NetworkComparison.Comparators.CanComparators;
+using Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals.AttributeComparators;
+using Cylebex.Libraries.NetworkComparison.Comparisons.CanComparators;
+using Cylebex.Libraries.NetworkComparison.DifferenceObjects.CanDifferences;
+using Xunit;
+
+public class ComparisonTests
+{
+    const string BaseDbc = @"BU_: ECU_A ECU_B
+
+BO_ 256 Engine: 8 ECU_A
+ SG_ Rpm : 0|16@1+ (1,0) [0|8000] ""rpm"" ECU_B
+
+BO_ 512 Brake: 2 ECU_A
+ SG_ Pressure : 0|8@1+ (1,0) [0|100] ""bar"" ECU_B
+
+BO_ 768 Old: 1 ECU_B
+ SG_ Flag : 0|1@1+ (1,0) [0|1] """" ECU_A
+";
+
+    const string RevisedDbc = @"BU_: ECU_A ECU_B
+
+BO_ 256 Engine: 8 ECU_A
+ SG_ Rpm : 0|16@1+ (1,0) [0|9000] ""rpm"" ECU_B
+
+BO_ 512 Brake: 4 ECU_A
+ SG_ Pressure : 0|8@1+ (1,0) [0|100] ""bar"" ECU_B
+
+BO_ 1024 New: 1 ECU_B
+ SG_ Other : 0|2@1+ (1,0) [0|3] """" ECU_A
+";
+
+    /// <summary>
+    /// Loads the two files into the engine with every comparator that discovery finds enabled.
+    /// </summary>
+    static DiffEngine Compare(string baseText, string revisedText)
+    {
+        DiffEngine engine = DiffEngine.Instance;
+        engine.Reset();
+        engine.Initialise(TestFiles.Write("base.dbc", baseText), TestFiles.Write("revised.dbc", revisedText), CompatibilityIdsEnum.CAN);
+        engine.SetEnabledComparators(ComparatorDiscovery.Instance.GetComparatorTypes(new[] {
+            typeof(CanNodeComparatorBase), typeof(CanMessageComparatorBase), typeof(CanSignalComparatorBase), typeof(CanSignalAttributeComparatorBase) }).ToList());
+        return engine;
+    }
+
+    [Fact]
+    public void DiffEngineReportsMessageAndNodeDifferences()
+    {
+        DiffEngine engine = Compare(BaseDbc, RevisedDbc);
+
+        DiffCollection messages = engine.GenerateDifferences();
+        Assert.Equal(new[] {
+            "Message \"Brake\" had its DLC changed from 2 to 4",
+            "The message \"New\" was added to the revised network",
+            "The message \"Old\" was deleted in the revised network",
+            "The signals in \"Engine\" were modified" }, messages.Select(d => d.ToString()).OrderBy(s => s, StringComparer.Ordinal));
+        var signals = messages.OfType<CanMessageDifference>().Single(d => d.MessageDifferenceType == CanMessageDifference.MessageModifiedTypeEnum.SignalsChanged).SignalDifferences;
+        Assert.Equal("The maxiumum value of signal \"Rpm\" in message \"Engine\" was changed from 8000 to 9000", signals.Single().ToString());
+
+        DiffCollection nodes = engine.GenerateDifferences(1, engine.BaseNetwork.Nodes.Values, engine.RevisedNetwork.Nodes.Values);
+        Assert.Equal(new[] {
+            "The received messages from node \"ECU_A\" were modified",
+            "The received messages from node \"ECU_B\" were modified",
+            "The transmitted messages from node \"ECU_A\" were modified",
+            "The transmitted messages from node \"ECU_B\" were modified" }, nodes.Select(d => d.ToString()).OrderBy(s => s, StringComparer.Ordinal));
+    }
+}

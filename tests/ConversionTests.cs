@@ -74,9 +74,31 @@ VAL_ 2147484160 Mode 0 ""Off"" 1 ""On"" ;
         Assert.Equal(512u, net.Messages["Extended"].Id);
         Assert.Equal(CanMessageBase.IdFormat.Extended, net.Messages["Extended"].IdType);
         Assert.Equal(-40.0, net.Messages["Standard"].Signals["Temp"].Offset);
+        Assert.Equal(CanSignal.BitFormat.MotorolaBw, net.Messages["Standard"].Signals["Speed"].BitFormatting);
+        Assert.Equal(33, net.Messages["Standard"].Signals["Speed"].StartBit);
         Assert.Same(net.Messages["Standard"], net.Nodes["ECU_B"].RxMessages["Standard"]);
 
         Assert.Throws<FileConverter.NoConversionExistsException>(() => new FileConverter(Path.ChangeExtension(sdf, "dbc"), "out.xyz", CompatibilityIds.CANid));
+    }
+
+    [Fact]
+    public void DbcToDbcConversionKeepsMotorolaStartBits()
+    {
+        string input = TestFiles.Write("in.dbc", "BU_: ECU\n\nBO_ 256 Status: 4 ECU\n SG_ Value : 8|8@0+ (1,0) [0|255] \"\" ECU\n");
+        string output = Path.ChangeExtension(input, "out.dbc");
+        Assert.Equal(0, new FileConverter(input, output, CompatibilityIds.CANid).DoConversion());
+
+        Assert.Contains("SG_ Value : 8|8@0+ ", File.ReadAllText(output));
+    }
+
+    [Fact]
+    public void SdfCanIdWithHexPrefixIsHexadecimal()
+    {
+        CanNetwork net = new CanFileReader(TestFiles.Write("hex.sdf", @"<System xmlns:me=""urn:message"">
+  <me:Messages><Message id=""1""><CAN><Name>Door</Name><CanID>0x1A0</CanID></CAN></Message></me:Messages>
+</System>")).ReadNetworkData();
+
+        Assert.Equal(416u, net.Messages["Door"].Id);
     }
 
     [Fact]

@@ -189,7 +189,11 @@ namespace CYLEBEX.FileConverters.CanDbReader
                     // SG_ Variable : 12|1@0+ (1,0) [0|0] "" Vector__XXX
                     this.dbcFile.Append(string.Format("SG_ {0} : {1}|{2}@{3}{4} ",
                         signal.Value.Name.Replace(' ', '_'),
-                        signal.Value.StartBit, signal.Value.BitLength,
+                        // A Motorola start bit is stored as CanDbReader converts it; undo that conversion.
+                        (signal.Value.BitFormatting == CanSignal.BitFormat.MotorolaBw) ?
+                            CanSignal.ConvertSignalIntelMotFw((UInt16)(CanSignal.ConvertSignalMotBw(message.Value.Dlc, signal.Value.StartBit) - signal.Value.BitLength + 1)) :
+                            signal.Value.StartBit,
+                        signal.Value.BitLength,
                         (signal.Value.BitFormatting == CanSignal.BitFormat.MotorolaBw) ? 0 : 1,
                         (signal.Value.ValueType == CanSignal.DataType.@uint) ? "+" : "-"));
                     // Multiplier and offset are formatted with the current culture, so a decimal

@@ -213,11 +213,15 @@ namespace CYLEBEX.FileConverters.SdfReader
                     newSignal.SignalMode = (int)UInt16.Parse(ReadXmlString(signalBaseNode, "Mode", "0"));
                     newSignal.SafetyIndex = UInt16.Parse(ReadXmlString(signalBaseNode, "SafetyIndex", "0"));
 
-                    // Any value other than "motorola" (in any case) is read as Intel.
+                    // Any value other than the Motorola words (in any case) is read as Intel.
                     switch (ReadXmlString(signalBaseNode, "BitFormat", "Intel").ToLower())
                     {
                         case "motorola":
+                        case "motorola forward":
                             newSignal.BitFormatting = CanSignal.BitFormat.MotorolaFw;
+                            break;
+                        case "motorola backward":
+                            newSignal.BitFormatting = CanSignal.BitFormat.MotorolaBw;
                             break;
                         case "intel":
                         default:
@@ -261,14 +265,16 @@ namespace CYLEBEX.FileConverters.SdfReader
 
             string idString = ReadXmlString(msgNode, "CAN/CanID", "0x00");
 
-            // Only a lower-case "0x" prefix is removed. The rest is still parsed as decimal, so
-            // "0x100" becomes 100, and hex digits A-F throw.
+            // Only a lower-case "0x" prefix marks a hexadecimal id, so "0x100" becomes 256; an id
+            // without it is decimal.
+            NumberStyles idStyle = NumberStyles.Integer;
             if (idString.StartsWith("0x"))
             {
                 idString = idString.Remove(0, 2);
+                idStyle = NumberStyles.HexNumber;
             }
 
-            newMessage.Id = UInt32.Parse(idString);
+            newMessage.Id = UInt32.Parse(idString, idStyle);
 
             string dlcString = ReadXmlString(msgNode, "CAN/MessageSize", "8");
             newMessage.Dlc = UInt16.Parse(dlcString, britishCulture);
@@ -333,7 +339,11 @@ namespace CYLEBEX.FileConverters.SdfReader
                     switch (ReadXmlString(signalBaseNode, "BitFormat", "Intel").ToLower())
                     {
                         case "motorola":
+                        case "motorola forward":
                             newSignal.BitFormatting = CanSignal.BitFormat.MotorolaFw;
+                            break;
+                        case "motorola backward":
+                            newSignal.BitFormatting = CanSignal.BitFormat.MotorolaBw;
                             break;
                         case "intel":
                         default:

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Xml.Linq;
 using CYLEBEX.FileConverters;
 using Cylebex.Libraries.NetworkComparison;
 using Cylebex.Libraries.NetworkComparison.Comparators;
@@ -7,6 +8,7 @@ using Cylebex.Libraries.NetworkComparison.Comparators.CanComparators;
 using Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals.AttributeComparators;
 using Cylebex.Libraries.NetworkComparison.Comparisons.CanComparators;
 using Cylebex.Libraries.NetworkComparison.DifferenceObjects.CanDifferences;
+using Cylebex.Libraries.NetworkComparison.Exporters;
 using Xunit;
 
 public class ComparisonTests
@@ -59,6 +61,7 @@ BO_ 1024 New: 1 ECU_B
             "The message \"New\" was added to the revised network",
             "The message \"Old\" was deleted in the revised network",
             "The signals in \"Engine\" were modified" }, messages.Select(d => d.ToString()).OrderBy(s => s, StringComparer.Ordinal));
+        Assert.Equal(messages.Select(d => d.ToString()), messages.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
         var signals = messages.OfType<CanMessageDifference>().Single(d => d.MessageDifferenceType == CanMessageDifference.MessageModifiedTypeEnum.SignalsChanged).SignalDifferences;
         Assert.Equal("The maxiumum value of signal \"Rpm\" in message \"Engine\" was changed from 8000 to 9000", signals.Single().ToString());
 
@@ -68,5 +71,41 @@ BO_ 1024 New: 1 ECU_B
             "The received messages from node \"ECU_B\" were modified",
             "The transmitted messages from node \"ECU_A\" were modified",
             "The transmitted messages from node \"ECU_B\" were modified" }, nodes.Select(d => d.ToString()).OrderBy(s => s, StringComparer.Ordinal));
+    }
+
+    [Fact]
+    public void NullTurnsEveryComparatorOff()
+    {
+        DiffEngine engine = Compare(BaseDbc, RevisedDbc);
+        engine.SetEnabledComparators(null);
+
+        Assert.Equal(0, engine.GenerateDifferences().Count);
+    }
+
+    [Fact]
+    public void NodeWithTheSameTransmittedMessagesIsReportedAsRenamed()
+    {
+        DiffEngine engine = Compare(BaseDbc, RevisedDbc.Replace("ECU_A", "ECU_C").Replace("ECU_B", "ECU_D"));
+
+        DiffCollection nodes = engine.GenerateDifferences(1, engine.BaseNetwork.Nodes.Values, engine.RevisedNetwork.Nodes.Values);
+        Assert.Equal(new[] { "Node \"ECU_A\" was renamed to \"ECU_C\"" }, nodes.Select(d => d.ToString()));
+    }
+
+    [Fact]
+    public void InitialiseExporterCreatesTheExporterType()
+    {
+        Assert.IsType<TextExporter>(DiffExporterDiscovery.Instance.InitialiseExporter(typeof(TextExporter)));
+    }
+
+    /// <summary>
+    /// A caller's exporter plug-in.
+    /// </summary>
+    [DiffExporter("Text")]
+    public class TextExporter : IDiffExporterBase
+    {
+        public void LaunchConfigScreen() { }
+        public XElement GetConfiguration() { return new XElement("Text"); }
+        public bool LoadConfiguration() { return true; }
+        public void DoExport(DiffCollection differences) { }
     }
 }

@@ -39,15 +39,14 @@ namespace Cylebex.Libraries.NetworkComparison
         }
 
         /// <summary>
-        /// One line per difference, using Description rather than ToString, so entries whose
-        /// Description was never set give blank lines.
+        /// One line per difference, with that difference's own text.
         /// </summary>
         public override string ToString()
         {
             StringBuilder s = new StringBuilder();
             foreach (var item in this.diffList)
             {
-                s.AppendLine(item.Description);
+                s.AppendLine(item.ToString());
             }
             return s.ToString();
         }

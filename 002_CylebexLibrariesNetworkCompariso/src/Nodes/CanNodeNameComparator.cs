@@ -55,7 +55,7 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Nodes
             // for each element before moving on. Buffering or reordering between the two would
             // pair base nodes with the wrong revised node. Only selected base nodes are checked.
             var renamedNodes = from baseNode in baseItems.Cast<CanNode>()
-                where baseNode.IsSelectedObject() && (revisedNode = IsNodeRenamed(baseNode,revisedItems))!= null
+                where baseNode.IsSelectedObject() && (revisedNode = IsNodeRenamed(baseNode,baseItems,revisedItems))!= null
                 select new {BaseNode=baseNode,RevisedNode=revisedNode};
 
             foreach (var renamedNode in renamedNodes)
@@ -79,11 +79,18 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Nodes
 
         /// <summary>
         /// Returns the revised node that the base node is taken to have been renamed to, or null
-        /// when there is none. A null return keeps the base node out of the results.
+        /// when there is none. A null return keeps the base node out of the results. The revised
+        /// node has another name that no base node has, the base node's name is gone from the
+        /// revised nodes, and both transmit the same message names, which identify the node.
         /// </summary>
-        internal CanNode IsNodeRenamed(CanNode baseNode, IEnumerable<CanObject> revisedItems)
+        internal CanNode IsNodeRenamed(CanNode baseNode, IEnumerable<CanObject> baseItems, IEnumerable<CanObject> revisedItems)
         {
-            var returnValue = (from revNode in revisedItems.Cast<CanNode>() where false select revNode).FirstOrDefault(); 
+            var returnValue = (from revNode in revisedItems.Cast<CanNode>()
+                               where revNode.Name != baseNode.Name
+                                   && !baseItems.Any(item => item.Name == revNode.Name)
+                                   && !revisedItems.Any(item => item.Name == baseNode.Name)
+                                   && new HashSet<string>(revNode.TxMessages.Keys).SetEquals(baseNode.TxMessages.Keys)
+                               select revNode).FirstOrDefault();
             return returnValue;
         }
     }

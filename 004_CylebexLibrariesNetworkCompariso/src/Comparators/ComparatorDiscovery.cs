@@ -162,8 +162,12 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators
 
         internal void SetEnabledComparators(IEnumerable<Type> enabledTypes)
         {
-            // Each call replaces the whole enabled set rather than adding to it.
+            // Each call replaces the whole enabled set rather than adding to it; null leaves it empty.
             enabledComparators.Clear();
+            if (enabledTypes == null)
+            {
+                return;
+            }
             foreach (var t in enabledTypes)
             {
                 // Passing the same type twice throws ArgumentException from Dictionary.Add. The

@@ -61,8 +61,7 @@ namespace Cylebex.Libraries.NetworkComparison.Exporters
 
         public IDiffExporterBase InitialiseExporter(Type t)
         {
-            // Returns null for any type.
-            return null;
+            return (IDiffExporterBase)t.Assembly.CreateInstance(t.FullName);
         }
 
         public static DiffExporterDiscovery Instance

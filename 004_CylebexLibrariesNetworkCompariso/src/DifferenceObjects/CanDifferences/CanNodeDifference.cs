@@ -6,8 +6,8 @@ using Cylebex.Libraries.NetworkComparison.Comparisons.CanComparators;
 namespace Cylebex.Libraries.NetworkComparison.DifferenceObjects.CanDifferences
 {
     /// <summary>
-    /// Difference in a node; only Modified with Tx or Rx changes produces a description from
-    /// ToString.
+    /// Difference in a node; only Modified with Tx, Rx or name changes produces a description
+    /// from ToString.
     /// </summary>
     public class CanNodeDifference : CanDifferenceBase
     {
@@ -59,7 +59,7 @@ namespace Cylebex.Libraries.NetworkComparison.DifferenceObjects.CanDifferences
         public  NodeDifferencesEnum NodeDifferenceType { get; set; }
 
         /// <summary>
-        /// Writes Description as a side effect for Tx and Rx changes; all other cases return
+        /// Writes Description as a side effect for Tx, Rx and name changes; all other cases return
         /// whatever Description already holds, possibly null.
         /// </summary>
         public override string ToString()
@@ -74,6 +74,9 @@ namespace Cylebex.Libraries.NetworkComparison.DifferenceObjects.CanDifferences
                             break;
                         case NodeDifferencesEnum.RxMessagesChanged:
                             this.Description = "The received messages from node \"" + this.BaseNode.Name + "\" were modified";
+                            break;
+                        case NodeDifferencesEnum.NameChanged:
+                            this.Description = "Node \"" + this.BaseNode.Name + "\" was renamed to \"" + this.RevisedNode.Name + "\"";
                             break;
                         default:
                             break;

@@ -1,6 +1,8 @@
 namespace CYLEBEX.FileConverters.Core
 {
     #region Using directives
+    using System;
+    using System.IO;
     #endregion
 
     /// <summary>
@@ -59,6 +61,12 @@ namespace CYLEBEX.FileConverters.Core
         /// </summary>
         protected virtual void GetDataReader()
         {
+            dataReader = InterfaceDiscovery.GetValidDataReader(compatibilityId, inputFile);
+            if (dataReader == null)
+            {
+                throw new Exception("No compatible data reader found for " + Path.GetExtension(inputFile));
+            }
+            dataReader.FileName = inputFile;
         }
     }
 }

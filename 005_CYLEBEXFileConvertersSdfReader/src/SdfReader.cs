@@ -98,22 +98,34 @@ namespace CYLEBEX.FileConverters.SdfReader
 
     private void LoadMessages()
     {
-      // The matched message nodes are not read yet, so the network has no messages.
       XmlNodeList messageNodes = linDoc.SelectNodes("/System/me:Messages/Message/LIN", nsMan);
       foreach (XmlNode messageNode in messageNodes)
       {
+        LinMessage linMessage = new LinMessage();
+        linMessage.Name = messageNode.GetStringValue("Name", "Unnamed Message");
+        linMessage.Comment = messageNode.GetStringValue("Comment", "");
 
+        // The LIN part of each signal whose id is listed under this message's Signals.
+        XmlNodeList signalNodes = linDoc.SelectNodes(
+          "/System/si:Signals/Signal" +
+          "[@id=/System/me:Messages/Message[@id='" + messageNode.ParentNode.Attributes["id"].Value + "']/LIN/Signals/Signal/@idref]/LIN",
+          nsMan);
+        LoadSignals(ref linMessage, signalNodes);
+
+        // Dictionary.Add throws ArgumentException if two messages share a name.
+        linNetwork.Messages.Add(linMessage.Name, linMessage);
       }
     }
 
     private void LoadSignals(ref Core.LinCompatibility.LinMessage parentMessage, XmlNodeList signalNodes)
     {
-      // Each signal is built and then discarded; parentMessage is not changed.
+      // Each signal is added to parentMessage by name, so a repeated name makes Add throw.
       foreach (XmlNode signalNode in signalNodes)
       {
         LinSignal signal = new LinSignal();
         signal.Name = signalNode.GetStringValue("Name", "Unnamed Node");
         signal.Comment = signalNode.GetStringValue("Comment", "");
+        parentMessage.Signals.Add(signal.Name, signal);
       }
     }
     private void LoadNodes()

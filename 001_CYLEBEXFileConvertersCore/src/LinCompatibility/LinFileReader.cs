@@ -4,8 +4,9 @@ using CYLEBEX.FileConverters.Core.CompatibilityObjects;
 namespace CYLEBEX.FileConverters.Core.LinCompatibility
 {
     /// <summary>
-    /// Typed wrapper that reads a LIN network through an IDataReader. Unlike CanFileReader, neither
-    /// constructor here calls GetDataReader, so dataReader stays null unless set some other way.
+    /// Typed wrapper that reads a LIN network through an IDataReader. The path constructor finds its
+    /// reader right away and throws if none matches the extension; the parameterless constructor
+    /// leaves dataReader null.
     /// </summary>
     public class LinFileReader : FileReader
     {
@@ -23,8 +24,9 @@ namespace CYLEBEX.FileConverters.Core.LinCompatibility
            : base(inputFile)
         {
             // Set after the base constructor runs, so the base sees the empty default until this
-            // line.
+            // line. Must be set before GetDataReader, which uses it as the lookup key.
             compatibilityId = CompatibilityIds.LINid;
+            GetDataReader();
         }
 
 
@@ -57,8 +59,8 @@ namespace CYLEBEX.FileConverters.Core.LinCompatibility
 
             ObjectItem outputObject = null;
 
-            // Guards the null dataReader left by both constructors; reading otherwise would fail
-            // with a null reference.
+            // Guards the null dataReader left by the parameterless constructor; reading otherwise
+            // would fail with a null reference.
             if (dataReader == null)
             {
                 throw new Exception("Data reader not initialised");

@@ -7,8 +7,6 @@ using CYLEBEX.FileConverters.Core.CanCompatibility;
 using CYLEBEX.FileConverters.SdfReader;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class ConversionTests
 {
     const string Dbc = @"VERSION """"

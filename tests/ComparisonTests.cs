@@ -92,6 +92,25 @@ BO_ 1024 New: 1 ECU_B
     }
 
     [Fact]
+    public void SignalsThatAreStillThereAreNotReportedAsRenamed()
+    {
+        const string Multiplexed = @"BU_: TCM ECM
+
+BO_ 1092 GearInfo: 4 TCM
+ SG_ GearMux M : 0|2@1+ (1,0) [0|3] """" ECM
+ SG_ ActualGear m0 : 8|4@1+ (1,0) [0|8] """" ECM
+ SG_ TargetGear m1 : 8|4@1+ (1,0) [0|8] """" ECM
+";
+        DiffEngine engine = Compare(Multiplexed, Multiplexed);
+        Assert.Empty(engine.GenerateDifferences());
+        Assert.Empty(engine.GenerateDifferences(1, engine.BaseNetwork.Nodes.Values, engine.RevisedNetwork.Nodes.Values));
+
+        engine = Compare(Multiplexed, Multiplexed.Replace("TargetGear", "SelectedGear"));
+        var signals = engine.GenerateDifferences().OfType<CanMessageDifference>().Single().SignalDifferences;
+        Assert.Equal(new[] { "The signal \"TargetGear\" in message \"GearInfo\" was renamed to \"SelectedGear\"" }, signals.Select(d => d.ToString()));
+    }
+
+    [Fact]
     public void InitialiseExporterCreatesTheExporterType()
     {
         Assert.IsType<TextExporter>(DiffExporterDiscovery.Instance.InitialiseExporter(typeof(TextExporter)));

@@ -25,12 +25,14 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators.CanComparators.Signals
         {
             List<CanDifferenceBase> difference = new List<CanDifferenceBase>();
 
-            // Every selected base signal is tried against every revised signal, and SameAs copies
-            // the identifier on each match, so a revised signal can be reported against more than
-            // one base signal.
+            // Every selected base signal is tried against every revised signal. As for nodes, a
+            // base signal whose name is still among the revised signals was not renamed, and a
+            // revised signal whose name is among the base signals is not a new name.
             var nameDifferences = from baseSignal in baseItems.Cast<CanSignal>()
                 from revisedSignal in revisedItems.Cast<CanSignal>()
                 where baseSignal.IsSelectedObject() &&
+                      !revisedItems.Any(item => item.Name == baseSignal.Name) &&
+                      !baseItems.Any(item => item.Name == revisedSignal.Name) &&
                       baseSignal.SameAs(revisedSignal, SIGNAL_SAMENESS_THRESHOLD) &&
                       baseSignal.Name != revisedSignal.Name
                 select new { baseSignal, revisedSignal };

@@ -80,13 +80,18 @@ VAL_ 2147484160 Mode 0 ""Off"" 1 ""On"" ;
     }
 
     [Fact]
-    public void DbcToDbcConversionKeepsMotorolaStartBits()
+    public void DbcToDbcConversionKeepsMotorolaStartBitsAndComments()
     {
-        string input = TestFiles.Write("in.dbc", "BU_: ECU\n\nBO_ 256 Status: 4 ECU\n SG_ Value : 8|8@0+ (1,0) [0|255] \"\" ECU\n");
+        string input = TestFiles.Write("in.dbc", "BU_: ECU\n\nBO_ 2147483904 Status: 4 ECU\n SG_ Value : 8|8@0+ (1,0) [0|255] \"\" ECU\n\n" +
+            "CM_ BU_ ECU \"Body unit\";\nCM_ BO_ 2147483904 \"Sent every 10 ms\";\nCM_ SG_ 2147483904 Value \"Sump temperature\";\n");
         string output = Path.ChangeExtension(input, "out.dbc");
         Assert.Equal(0, new FileConverter(input, output, CompatibilityIds.CANid).DoConversion());
 
         Assert.Contains("SG_ Value : 8|8@0+ ", File.ReadAllText(output));
+        CanNetwork net = new CanFileReader(output).ReadNetworkData();
+        Assert.Equal("Body unit", net.Nodes["ECU"].Comment);
+        Assert.Equal("Sent every 10 ms", net.Messages["Status"].Comment);
+        Assert.Equal("Sump temperature", net.Messages["Status"].Signals["Value"].Comment);
     }
 
     [Fact]

@@ -143,10 +143,23 @@ namespace CYLEBEX.FileConverters.CanDbReader
             dbcFile = new StringBuilder();
             commentsSection = new StringBuilder();
             // The sections are written in this order because the file format expects the header,
-            // then the node list, then the messages.
+            // then the node list, then the messages, then the comments.
             WriteHeaderText();
             WriteNodes();
             WriteMessages();
+            dbcFile.Append(commentsSection.ToString());
+        }
+
+        /// <summary>
+        /// Adds one line to the comments section when the comment is not empty.
+        /// Example: CM_ SG_ 291 OilTemp "Sump temperature";
+        /// </summary>
+        /// <param name="owner">Object type and the name or id that identify the commented object.</param>
+        /// <param name="comment">The comment text.</param>
+        private void AddComment(String owner, String comment)
+        {
+            if (!String.IsNullOrEmpty(comment))
+                commentsSection.Append(String.Format("CM_ {0} \"{1}\";\n", owner, comment));
         }
 
         /// <summary>
@@ -175,16 +188,19 @@ namespace CYLEBEX.FileConverters.CanDbReader
                     }
                 }
 
+                uint messageId = (message.Value.IdType == CanMessage.IdFormat.Standard) ?
+                    message.Value.Id : message.Value.Id | 0x80000000;
                 // BO_ 232 102H: 8 Vector__XXX
-                dbcFile.Append(String.Format("\nBO_ {0} {1}: {2} {3}\n", (message.Value.IdType == CanMessage.IdFormat.Standard) ?
-                    message.Value.Id : message.Value.Id | 0x80000000,
+                dbcFile.Append(String.Format("\nBO_ {0} {1}: {2} {3}\n", messageId,
                     message.Value.Name.Replace(' ', '_'), message.Value.Dlc, theTransmitter));
+                AddComment("BO_ " + messageId, message.Value.Comment);
 
                 foreach (KeyValuePair<String, CanSignal> signal in message.Value.Signals)
                 {
                     // the bit length needs to be at least one
                     if (signal.Value.BitLength == 0)
                         signal.Value.BitLength = 1;
+                    AddComment("SG_ " + messageId + " " + signal.Value.Name.Replace(' ', '_'), signal.Value.Comment);
 
                     // SG_ Variable : 12|1@0+ (1,0) [0|0] "" Vector__XXX
                     this.dbcFile.Append(string.Format("SG_ {0} : {1}|{2}@{3}{4} ",
@@ -237,6 +253,7 @@ namespace CYLEBEX.FileConverters.CanDbReader
             foreach (KeyValuePair<String, CanNode> node in canNet.Nodes)
             {
                 dbcFile.Append(node.Value.Name + " ");
+                AddComment("BU_ " + node.Value.Name, node.Value.Comment);
             }
             dbcFile.Append("\n\n");
         }

@@ -18,7 +18,16 @@ class Program
     {
         if (args.Length == 3 && args[0] == "convert")
         {
-            int result = new FileConverter(args[1], args[2], CompatibilityIds.CANid).DoConversion();
+            int result;
+            try
+            {
+                result = new FileConverter(args[1], args[2], CompatibilityIds.CANid).DoConversion();
+            }
+            catch (FileConverter.NoConversionExistsException e)
+            {
+                Console.WriteLine("There is no conversion from " + e.SourceExtension + " to " + e.DestinationExtension);
+                return 1;
+            }
             Console.WriteLine("Conversion of " + args[1] + " to " + args[2] + " returned " + result);
             return result;
         }
@@ -26,6 +35,11 @@ class Program
         {
             DiffEngine engine = DiffEngine.Instance;
             engine.Initialise(args[1], args[2], CompatibilityIdsEnum.CAN);
+            if (engine.BaseNetwork == null || engine.RevisedNetwork == null)
+            {
+                Console.WriteLine("Could not read " + (engine.BaseNetwork == null ? args[1] : args[2]));
+                return 1;
+            }
             var comparatorBases = new[] { typeof(CanNodeComparatorBase), typeof(CanMessageComparatorBase), typeof(CanSignalComparatorBase), typeof(CanSignalAttributeComparatorBase) };
             engine.SetEnabledComparators(ComparatorDiscovery.Instance.GetComparatorTypes(comparatorBases).ToList());
 

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CYLEBEX.FileConverters;
@@ -65,13 +67,14 @@ VAL_ 2147484160 Mode 0 ""Off"" 1 ""On"" ;
     public void FileConverterTurnsDbcIntoSdf()
     {
         string sdf = Path.ChangeExtension(TestFiles.Write("net.dbc", Dbc), "sdf");
-        Assert.Equal(0, new FileConverter(Path.ChangeExtension(sdf, "dbc"), sdf, CompatibilityIds.CANid).DoConversion());
+        WithDecimalComma(() => Assert.Equal(0, new FileConverter(Path.ChangeExtension(sdf, "dbc"), sdf, CompatibilityIds.CANid).DoConversion()));
 
         CanNetwork net = new CanFileReader(sdf).ReadNetworkData();
         Assert.Equal(new[] { "Standard", "Extended" }, net.Messages.Keys.ToArray());
         Assert.Equal(512u, net.Messages["Extended"].Id);
         Assert.Equal(CanMessageBase.IdFormat.Extended, net.Messages["Extended"].IdType);
         Assert.Equal(-40.0, net.Messages["Standard"].Signals["Temp"].Offset);
+        Assert.Equal(0.5, net.Messages["Standard"].Signals["Temp"].Multiplier);
         Assert.Equal(CanSignal.BitFormat.MotorolaBw, net.Messages["Standard"].Signals["Speed"].BitFormatting);
         Assert.Equal(33, net.Messages["Standard"].Signals["Speed"].StartBit);
         Assert.Same(net.Messages["Standard"], net.Nodes["ECU_B"].RxMessages["Standard"]);
@@ -151,7 +154,7 @@ VAL_ 2147484160 Mode 0 ""Off"" 1 ""On"" ;
     {
         var net = new CanNetwork();
         var engine = new CanMessage { Name = "Engine", Id = 256, Dlc = 8 };
-        engine.Signals.Add("Rpm", new CanSignal { Name = "Rpm", StartBit = 0, BitLength = 16, Multiplier = 2, Offset = -40, Min = -40, Max = 1000, Units = "rpm", ValueType = CanSignal.DataType.@uint });
+        engine.Signals.Add("Rpm", new CanSignal { Name = "Rpm", StartBit = 0, BitLength = 16, Multiplier = 0.5, Offset = -40, Min = -40, Max = 1000, Units = "rpm", ValueType = CanSignal.DataType.@uint });
         var diag = new CanMessage { Name = "Diag", Id = 512, Dlc = 1, IdType = CanMessageBase.IdFormat.Extended };
         diag.Signals.Add("Code", new CanSignal { Name = "Code", BitLength = 0, Multiplier = 1, Max = 1, ValueType = CanSignal.DataType.@int });
         net.Messages.Add(engine.Name, engine);
@@ -163,11 +166,23 @@ VAL_ 2147484160 Mode 0 ""Off"" 1 ""On"" ;
         net.Nodes.Add(ecuA.Name, ecuA);
         net.Nodes.Add(ecuB.Name, ecuB);
 
-        string text = new CANdbWriter { FileName = "net.dbc" }.GetTextData(net);
+        string text = null;
+        WithDecimalComma(() => text = new CANdbWriter().GetTextData(net));
 
         Assert.Equal("VERSION \"\"\nBS_:\nBU_: Vector__XXX ECU_A ECU_B \n\n" +
-            "\nBO_ 256 Engine: 8 ECU_A\nSG_ Rpm : 0|16@1+ (2,-40) [-40|1000] \"rpm\" ECU_B\n" +
+            "\nBO_ 256 Engine: 8 ECU_A\nSG_ Rpm : 0|16@1+ (0.5,-40) [-40|1000] \"rpm\" ECU_B\n" +
             "\nBO_ 2147484160 Diag: 1 Vector__XXX\nSG_ Code : 0|1@1- (1,0) [0|1] \"\" Vector__XXX\n", text.Replace("\r\n", "\n"));
+    }
+
+    /// <summary>
+    /// Runs the action on a thread culture whose decimal separator is a comma.
+    /// </summary>
+    static void WithDecimalComma(Action action)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        try { action(); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

@@ -491,7 +491,7 @@ namespace CYLEBEX.FileConverters.CanDbReader
                             newSignal.ValueType = CanSignal.DataType.@int;
                             // Only signed signals are checked for a float or double value type,
                             // and the signal name is put into the pattern unescaped.
-                            Regex rx = new Regex(@"SIG_VALTYPE_ \s+" + (newMessage.IdType == CanMessage.IdFormat.Standard ? newMessage.Id : (newMessage.Id | 0x80000000)).ToString() + @"\s+" + match.Groups["SignalName"].Captures[i].Value + @"\s*:\s*(?<dataType>[12])\s*;", opts);
+                            Regex rx = new Regex(@"SIG_VALTYPE_ \s+" + (newMessage.IdType == CanMessage.IdFormat.Standard ? newMessage.Id : (newMessage.Id | 0x80000000)).ToString() + @"\s+" + newSignal.Name + @"\s*:\s*(?<dataType>[12])\s*;", opts);
                             MatchCollection matches = rx.Matches(cdbDocument);
                             // The type changes only when exactly one declaration matches; none or
                             // several leave the signal as Signed.

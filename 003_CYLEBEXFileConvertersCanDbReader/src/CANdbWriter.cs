@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using CYLEBEX.FileConverters.Core;
@@ -105,13 +106,8 @@ namespace CYLEBEX.FileConverters.CanDbReader
             if ((netData != null) && 
                    (netData is CanNetwork)) {
                 canNet = (CanNetwork)netData;
-                // The text is rebuilt only when a file name has been set; with an empty name, an
-                // earlier result is returned unchanged, or a NullReferenceException is thrown if
-                // nothing was ever built.
-                if (dataFile != "")
-                {
-                    ProcessNetworkFile();
-                }
+                // The text is built whether or not a file name has been set.
+                ProcessNetworkFile();
             }
             // When netData is null or not a CanNetwork, the text from the previous conversion is
             // returned as it stands.
@@ -212,10 +208,10 @@ namespace CYLEBEX.FileConverters.CanDbReader
                         signal.Value.BitLength,
                         (signal.Value.BitFormatting == CanSignal.BitFormat.MotorolaBw) ? 0 : 1,
                         (signal.Value.ValueType == CanSignal.DataType.@uint) ? "+" : "-"));
-                    // Multiplier and offset are formatted with the current culture, so a decimal
-                    // comma can appear in the output.
-                    dbcFile.Append(string.Format("({0},{1}) ", signal.Value.Multiplier, signal.Value.Offset));
-                    dbcFile.Append(string.Format("[{0}|{1}] ", signal.Value.Min, signal.Value.Max));
+                    // Multiplier, offset and range are formatted with the invariant culture, so "."
+                    // is the decimal point whatever the machine locale is.
+                    dbcFile.Append(string.Format(CultureInfo.InvariantCulture, "({0},{1}) ", signal.Value.Multiplier, signal.Value.Offset));
+                    dbcFile.Append(string.Format(CultureInfo.InvariantCulture, "[{0}|{1}] ", signal.Value.Min, signal.Value.Max));
                     dbcFile.Append(string.Format("\"{0}\" ", signal.Value.Units));
 
                     // Tracks whether any receiver was written, so commas go only between names and

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
@@ -315,16 +316,16 @@ namespace CYLEBEX.FileConverters.SdfReader
                     (sdfSignalRoot.OwnerDocument.CreateTextNode(sig.Comment));
 
                     sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("Multiplier")).AppendChild
-                    (sdfSignalRoot.OwnerDocument.CreateTextNode(sig.Multiplier.ToString()));
+                    (sdfSignalRoot.OwnerDocument.CreateTextNode(sig.Multiplier.ToString(CultureInfo.InvariantCulture)));
 
                     sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("Offset")).AppendChild
-                    (sdfSignalRoot.OwnerDocument.CreateTextNode(sig.Offset.ToString()));
+                    (sdfSignalRoot.OwnerDocument.CreateTextNode(sig.Offset.ToString(CultureInfo.InvariantCulture)));
 
                     sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("Min")).AppendChild
-                    (sdfSignalRoot.OwnerDocument.CreateTextNode(sig.Min.ToString()));
+                    (sdfSignalRoot.OwnerDocument.CreateTextNode(sig.Min.ToString(CultureInfo.InvariantCulture)));
 
                     sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("Max")).AppendChild
-                    (sdfSignalRoot.OwnerDocument.CreateTextNode(sig.Max.ToString()));
+                    (sdfSignalRoot.OwnerDocument.CreateTextNode(sig.Max.ToString(CultureInfo.InvariantCulture)));
 
                     sdfSignalRoot.AppendChild(sdfSignalRoot.OwnerDocument.CreateElement("Units")).AppendChild
                     (sdfSignalRoot.OwnerDocument.CreateTextNode(sig.Units));

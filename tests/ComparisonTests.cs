@@ -17,6 +17,7 @@ public class ComparisonTests
 
 BO_ 256 Engine: 8 ECU_A
  SG_ Rpm : 0|16@1+ (1,0) [0|8000] ""rpm"" ECU_B
+ SG_ Gone : 16|8@1+ (1,0) [0|255] """" ECU_B
 
 BO_ 512 Brake: 2 ECU_A
  SG_ Pressure : 0|8@1+ (1,0) [0|100] ""bar"" ECU_B
@@ -63,7 +64,9 @@ BO_ 1024 New: 1 ECU_B
             "The signals in \"Engine\" were modified" }, messages.Select(d => d.ToString()).OrderBy(s => s, StringComparer.Ordinal));
         Assert.Equal(messages.Select(d => d.ToString()), messages.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
         var signals = messages.OfType<CanMessageDifference>().Single(d => d.MessageDifferenceType == CanMessageDifference.MessageModifiedTypeEnum.SignalsChanged).SignalDifferences;
-        Assert.Equal("The maxiumum value of signal \"Rpm\" in message \"Engine\" was changed from 8000 to 9000", signals.Single().ToString());
+        Assert.Equal(new[] {
+            "The maxiumum value of signal \"Rpm\" in message \"Engine\" was changed from 8000 to 9000",
+            "The signal \"Gone\" in message \"Engine\" was deleted" }, signals.Select(d => d.ToString()).OrderBy(s => s, StringComparer.Ordinal));
 
         DiffCollection nodes = engine.GenerateDifferences(1, engine.BaseNetwork.Nodes.Values, engine.RevisedNetwork.Nodes.Values);
         Assert.Equal(new[] {

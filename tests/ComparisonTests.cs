@@ -74,6 +74,10 @@ BO_ 1024 New: 1 ECU_B
             "The received messages from node \"ECU_B\" were modified",
             "The transmitted messages from node \"ECU_A\" were modified",
             "The transmitted messages from node \"ECU_B\" were modified" }, nodes.Select(d => d.ToString()).OrderBy(s => s, StringComparer.Ordinal));
+
+        engine.Reset();
+        engine.Initialise(TestFiles.Write("notes.txt", BaseDbc), TestFiles.Write("revised.dbc", RevisedDbc), CompatibilityIdsEnum.CAN);
+        Assert.Null(engine.GenerateDifferences());
     }
 
     [Fact]

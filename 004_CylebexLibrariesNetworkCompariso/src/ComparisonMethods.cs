@@ -12,21 +12,21 @@ namespace Cylebex.Libraries.NetworkComparison
         /// <summary>
         /// Compare the message name
         /// </summary>
-        MessageName = 0,
+        MessageName = 1,
 
         /// <summary>
         /// Compare the message ID
         /// </summary>
-        MessageId = 1,
+        MessageId = 2,
 
         /// <summary>
         /// Compare the contents of the signal names
         /// </summary>
-        SignalNamesContent = 2,
+        SignalNamesContent = 4,
 
         /// <summary>
         /// Compare the signal attributes
         /// </summary>
-        SignalAttributes = 3
+        SignalAttributes = 8
     }
 }

@@ -159,7 +159,11 @@ namespace Cylebex.Libraries.NetworkComparison
         /// <returns></returns>
         public DiffCollection GenerateDifferences()
         {
-            // Starts at level 2 and compares all messages; throws if either network is null.
+            // Starts at level 2 and compares all messages; returns null if either network is null.
+            if ((BaseNetwork == null) || (RevisedNetwork == null))
+            {
+                return null;
+            }
             return GenerateDifferences(2, BaseNetwork.Messages.Values.Cast<CanObject>(), RevisedNetwork.Messages.Values.Cast<CanObject>());
         }
 

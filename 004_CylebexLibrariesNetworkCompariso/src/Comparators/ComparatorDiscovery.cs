@@ -93,6 +93,10 @@ namespace Cylebex.Libraries.NetworkComparison.Comparators
                 {
                     // a non dotnet assembly.
                 }
+                catch (ReflectionTypeLoadException)
+                {
+                    // a library whose dependencies cannot be loaded.
+                }
             }
         }
 

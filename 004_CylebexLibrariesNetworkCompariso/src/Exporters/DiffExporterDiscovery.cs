@@ -36,8 +36,6 @@ namespace Cylebex.Libraries.NetworkComparison.Exporters
                     Assembly ass = Assembly.LoadFile(f);
                     if (ass != null)
                     {   //loop throug all the types in the assembly
-                        // GetTypes can throw ReflectionTypeLoadException, which this catch does
-                        // not handle.
                         foreach (Type t in ass.GetTypes())
                         {
                             if (t.GetInterfaces().Contains(typeof(IDiffExporterBase)))
@@ -56,6 +54,10 @@ namespace Cylebex.Libraries.NetworkComparison.Exporters
                 }
                 catch (BadImageFormatException)
                 { }
+                catch (ReflectionTypeLoadException)
+                {
+                    // a library whose dependencies cannot be loaded.
+                }
             }
         }
 

@@ -80,6 +80,7 @@ VAL_ 2147484160 Mode 0 ""Off"" 1 ""On"" ;
         Assert.Same(net.Messages["Standard"], net.Nodes["ECU_B"].RxMessages["Standard"]);
 
         Assert.Throws<FileConverter.NoConversionExistsException>(() => new FileConverter(Path.ChangeExtension(sdf, "dbc"), "out.xyz", CompatibilityIds.CANid));
+        Assert.Throws<DirectoryNotFoundException>(() => new FileConverter(Path.ChangeExtension(sdf, "dbc"), Path.Combine(sdf, "net.sdf"), CompatibilityIds.CANid).DoConversion());
     }
 
     [Fact]
@@ -112,13 +113,17 @@ VAL_ 2147484160 Mode 0 ""Off"" 1 ""On"" ;
     {
         var net = new CanNetwork { Name = "Body", BitRate = 500000 };
         var door = new CanMessage { Name = "Door", Id = 416, Dlc = 2, IdType = CanMessageBase.IdFormat.Standard, MessageFrameType = CanMessageBase.FrameType.Remote, CycleTime = 50 };
-        door.Signals.Add("Open", new CanSignal { Name = "Open", StartBit = 3, BitLength = 1, Multiplier = 1, ValueType = CanSignal.DataType.@float });
+        door.Signals.Add("Open", new CanSignal { Name = "Open", StartBit = 3, BitLength = 1, Multiplier = 1, ValueType = CanSignal.DataType.@float, ValueTable = new CanSignalValueTable() });
         net.Messages.Add(door.Name, door);
+        var boot = new CanMessage { Name = "Boot", Id = 417, Dlc = 1 };
+        boot.Signals.Add("Open", door.Signals["Open"]);
+        net.Messages.Add(boot.Name, boot);
         var bcm = new CanNode { Name = "BCM", State = CanNode.CanNodeState.Passive, Specification = "2.0A" };
         bcm.TxMessages.Add(door.Name, door);
         net.Nodes.Add(bcm.Name, bcm);
         string path = TestFiles.Write("body.sdf", "");
         new CanSdfWriter { FileName = path }.WriteData(net);
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(path), "<ValueTable idref="));
 
         CanNetwork read = new CanFileReader(path).ReadNetworkData();
         Assert.Equal("Body", read.Name);
@@ -132,8 +137,9 @@ VAL_ 2147484160 Mode 0 ""Off"" 1 ""On"" ;
         Assert.Equal("2.0A", read.Nodes["BCM"].Specification);
         Assert.Same(readDoor, read.Nodes["BCM"].TxMessages["Door"]);
 
-        CanNetwork truck = new CanFileReader(TestFiles.Write("truck.sdf", @"<System xmlns:me=""urn:message"" xmlns:si=""urn:signal"" xmlns:ne=""urn:network"">
-  <ne:Networks><Network id=""0""><CAN><Name>Truck</Name><BitRate>250000</BitRate></CAN></Network></ne:Networks>
+        CanNetwork truck = new CanFileReader(TestFiles.Write("truck.sdf", @"<System xmlns:me=""urn:message"" xmlns:si=""urn:signal"" xmlns:ne=""urn:network"" xmlns:no=""urn:node"">
+  <ne:Networks><Network id=""0""><CAN><Name>Truck</Name><BitRate>250000</BitRate><NetworkNodes><Node idref=""5"" /></NetworkNodes></CAN></Network></ne:Networks>
+  <no:Nodes><Node id=""5""><CAN><Name>ECM</Name><PublishMessages><Message idref=""1"" /></PublishMessages></CAN></Node></no:Nodes>
   <me:Messages>
     <Message id=""1""><J1939><Name>EEC1</Name><PDUFormat>240</PDUFormat><PDUSpecific>4</PDUSpecific><Priority>3</Priority><MessageSize>8</MessageSize>
       <Signals><Signal idref=""2"" StartBit=""24"" /></Signals></J1939></Message>
@@ -144,6 +150,7 @@ VAL_ 2147484160 Mode 0 ""Off"" 1 ""On"" ;
         CanMessage eec1 = truck.Messages["EEC1"];
         Assert.Equal(0x0C00F004u, eec1.Id);
         Assert.Equal(CanMessageBase.IdFormat.Extended, eec1.IdType);
+        Assert.Same(eec1, truck.Nodes["ECM"].TxMessages["EEC1"]);
         CanSignal engineSpeed = eec1.Signals["EngineSpeed"];
         Assert.Equal(new object[] { (ushort)24, (ushort)16, 0.125, "rpm", CanSignal.DataType.@uint },
             new object[] { engineSpeed.StartBit, engineSpeed.BitLength, engineSpeed.Multiplier, engineSpeed.Units, engineSpeed.ValueType });
@@ -177,7 +184,7 @@ VAL_ 2147484160 Mode 0 ""Off"" 1 ""On"" ;
     /// <summary>
     /// Runs the action on a thread culture whose decimal separator is a comma.
     /// </summary>
-    static void WithDecimalComma(Action action)
+    internal static void WithDecimalComma(Action action)
     {
         CultureInfo culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");

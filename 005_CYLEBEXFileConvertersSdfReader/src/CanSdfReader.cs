@@ -175,9 +175,8 @@ namespace CYLEBEX.FileConverters.SdfReader
             newMessage.Id = (uint)(newMessage.Id | (data_page << 16));
             newMessage.Id = (uint)(newMessage.Id | (priority << 26)); 
 
-            // A MessageSize of 0 in the file is read as 0 and then replaced by the default, so a
-            // message can never come out with a size of zero here.
-            newMessage.Dlc = (UInt16)ReadXmlInt(msgNode, "J1939/MessageSize", 8);          
+            // A missing MessageSize gives the default of 8; a size of 0 is kept.
+            newMessage.Dlc = UInt16.Parse(ReadXmlString(msgNode, "J1939/MessageSize", "8"), britishCulture);          
            
             ReadJ1939Signals(msgNode, newMessage);
         }
@@ -201,9 +200,8 @@ namespace CYLEBEX.FileConverters.SdfReader
                     newSignal.Name = ReadXmlString(signalBaseNode, "Name");
                     newSignal.Comment = ReadXmlString(signalBaseNode, "Comment");
                     // Numbers use en-GB, so the decimal separator is "." whatever the machine
-                    // culture is. An empty Multiplier becomes 0.0, which makes every scaled value
-                    // zero.
-                    newSignal.Multiplier = Double.Parse(ReadXmlString(signalBaseNode, "Multiplier", "0.0"), britishCulture);
+                    // culture is. An empty Multiplier becomes 1.0, leaving values unscaled.
+                    newSignal.Multiplier = Double.Parse(ReadXmlString(signalBaseNode, "Multiplier", "1.0"), britishCulture);
                     newSignal.Offset = Double.Parse(ReadXmlString(signalBaseNode, "Offset", "0.0"), britishCulture);
                     newSignal.Units = ReadXmlString(signalBaseNode, "Units");
                     newSignal.Min = Double.Parse(ReadXmlString(signalBaseNode, "Min", "0.0"), britishCulture);
@@ -327,7 +325,7 @@ namespace CYLEBEX.FileConverters.SdfReader
                 {
                     newSignal.Name = ReadXmlString(signalBaseNode, "Name");
                     newSignal.Comment = ReadXmlString(signalBaseNode, "Comment");
-                    newSignal.Multiplier = Double.Parse(ReadXmlString(signalBaseNode, "Multiplier", "0.0"), britishCulture);
+                    newSignal.Multiplier = Double.Parse(ReadXmlString(signalBaseNode, "Multiplier", "1.0"), britishCulture);
                     newSignal.Offset = Double.Parse(ReadXmlString(signalBaseNode, "Offset", "0.0"), britishCulture);
                     newSignal.Units = ReadXmlString(signalBaseNode, "Units");
                     newSignal.Min = Double.Parse(ReadXmlString(signalBaseNode, "Min", "0.0"), britishCulture);
@@ -400,8 +398,8 @@ namespace CYLEBEX.FileConverters.SdfReader
                     ? CanNode.CanNodeState.Active 
                     : CanNode.CanNodeState.Passive;
 
-                // Picks the CAN part of each message whose id is listed under this node's
-                // PublishMessages.
+                // Picks the CAN or J1939 part, as the messages were read, of each message whose id
+                // is listed under this node's PublishMessages.
                 XmlNodeList txNodes = sdfDocument.SelectNodes(
                     "/System/me:Messages/Message" +
                     "[@id=" +
@@ -409,15 +407,14 @@ namespace CYLEBEX.FileConverters.SdfReader
                         "[@id='" + 
                             nodeNode.Attributes["id"].Value + 
                         "']/CAN/PublishMessages/Message/@idref" +
-                    "]/CAN", 
+                    "]/" + (_isJ1939Sdf ? "J1939" : "CAN"), 
                     nsMan);
 
                 foreach (XmlNode msgNode in txNodes)
                 {
                     string msgName = ReadXmlString(msgNode, "Name");
 
-                    // Names come from the CAN element, but in a J1939 file messages were stored
-                    // under their J1939 names, so a lookup can miss and only log a warning.
+                    // A name missing from the master list only logs a warning.
                     if (newNetwork.Messages.ContainsKey(msgName))
                     {
                         newNode.TxMessages.Add(msgName, newNetwork.Messages[msgName]);
@@ -436,7 +433,7 @@ namespace CYLEBEX.FileConverters.SdfReader
                         "[@id='" +
                             nodeNode.Attributes["id"].Value +
                         "']/CAN/SubscribeMessages/Message/@idref" +
-                    "]/CAN",
+                    "]/" + (_isJ1939Sdf ? "J1939" : "CAN"),
                     nsMan);
 
                 foreach (XmlNode msgNode in rxNodes)

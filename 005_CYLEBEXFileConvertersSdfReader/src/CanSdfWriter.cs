@@ -125,8 +125,7 @@ namespace CYLEBEX.FileConverters.SdfReader
         }
 
         /// <summary>
-        /// Saves to FileName. A save failure is traced rather than thrown, so the caller gets no
-        /// error signal from it.
+        /// Saves to FileName. A save failure is traced and then thrown on to the caller.
         /// </summary>
         public void WriteData(ObjectItem netData)
         {
@@ -140,6 +139,7 @@ namespace CYLEBEX.FileConverters.SdfReader
                 catch (Exception e)
                 {
                     Trace.TraceError(e.ToString());
+                    throw;
                 }
             }
         }
@@ -398,9 +398,9 @@ namespace CYLEBEX.FileConverters.SdfReader
                 xnMsgSignals.Attributes.Append(signalsNode.OwnerDocument.CreateAttribute("idref")).Value = sigId.ToString();
                 xnMsgSignals.Attributes.Append(signalsNode.OwnerDocument.CreateAttribute("StartBit")).Value = sig.StartBit.ToString();
 
-                // A value table is written only under a newly created signal's CAN element or
-                // under a reused one. Each call adds its own DataTransforms block under System.
-                if (sig.ValueTable != null)
+                // A value table is written once, under the signal's CAN element, with its own
+                // DataTransforms block under System; a reused signal that has one gets no other.
+                if (sig.ValueTable != null && sdfSignalRoot["ValueTable"] == null)
                 {
                     CreateValueTable(sdfSignalRoot, sig);
                 }

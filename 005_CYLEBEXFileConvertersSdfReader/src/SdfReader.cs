@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using CYLEBEX.FileConverters.Core;
@@ -25,13 +26,11 @@ namespace CYLEBEX.FileConverters.SdfReader
 
     public static float GetFloatValue(this XmlNode target, string valueName, float defaultValue)
     {
-      // The default is stringified and reparsed when the node is absent, so it round-trips through
-      // the current culture.
-      string sValue = GetStringValue(target, valueName, defaultValue.ToString());
+      // The default is stringified and reparsed when the node is absent; both use the invariant
+      // culture, so "." is the decimal point whatever the machine locale is.
+      string sValue = GetStringValue(target, valueName, defaultValue.ToString(CultureInfo.InvariantCulture));
       float nValue = defaultValue;
-      // Parsing uses the current culture, so "19.2" may fail where the decimal separator is a
-      // comma and fall back to the default.
-      if (!float.TryParse(sValue, out nValue))
+      if (!float.TryParse(sValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out nValue))
       {
         nValue = defaultValue;
       }
@@ -155,8 +154,11 @@ namespace CYLEBEX.FileConverters.SdfReader
           ((LinSlaveNode)linNode).Variant = typeNode.GetIntValue("Variant", 0);
         }
 
-        // Throws NullReferenceException when a LIN node has neither a LINMaster nor a LINSlave
-        // child, since linNode stays null.
+        // A LIN node with neither a LINMaster nor a LINSlave child is skipped.
+        if (linNode == null)
+        {
+          continue;
+        }
         linNode.Name = nodeNode.GetStringValue("Name", "Unnamed Node");
         linNode.Comment = nodeNode.GetStringValue("Comment", "");
 
